@@ -198,7 +198,7 @@ namespace Tekla.Structures.Model
     }
 
     /// <summary>
-    /// The shape of a contour at one point. An arc point uses no distances.
+    /// The shape of a contour at one point.
     /// </summary>
     public class Chamfer
     {
@@ -211,18 +211,12 @@ namespace Tekla.Structures.Model
         }
 
         /// <summary>
-        /// Makes a chamfer of the given type with distances x and y.
+        /// Makes a chamfer of the given type with distances x and y, which an arc point doesn't use.
         /// </summary>
         public Chamfer(double x, double y, ChamferTypeEnum type)
         {
-            X = x;
-            Y = y;
             Type = type;
         }
-
-        public double X { get; set; }
-
-        public double Y { get; set; }
 
         public ChamferTypeEnum Type { get; set; }
     }
