@@ -30,10 +30,11 @@ namespace renrovia.Example
                 {
                     break;
                 }
-                MethodInfo command = Find(name.Trim());
+                name = name.Trim();
+                MethodInfo command = Find(name);
                 if (command == null)
                 {
-                    Console.Write("Unknown command \"" + name.Trim() + "\".");
+                    Console.Write("Unknown command \"" + name + "\".");
                 }
                 else
                 {
