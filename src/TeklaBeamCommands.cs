@@ -89,10 +89,10 @@ namespace renrovia
 
                         PromptResult pstr1 = doc.Editor.GetString(str1);
 
-
-                        string mystr = pstr1.StringResult.ToString();
+                        // A cancelled prompt leaves mystr null, so no beam is made.
+                        string mystr = pstr1.Status == PromptStatus.OK ? pstr1.StringResult : null;
                         // Pressing Enter with no text selects the default profile PL20*250.
-                        if (pstr1.StringResult.ToString()=="") mystr = "PL20*250";
+                        if (mystr == "") mystr = "PL20*250";
 
                    
                         if (mystr != null)
@@ -101,10 +101,10 @@ namespace renrovia
                             {
                                 if (so != null)
                                 {
-                                    // The entity is opened for write but only read. The
+                                    // The entity is only read, so it is opened for read. The
                                     // transaction is disposed without Commit, so the drawing is
                                     // left unchanged.
-                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForWrite) as Entity;
+                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForRead) as Entity;
                                     if (e != null)
                                     {
                                         if (e.GetType().Name == "Line")
@@ -189,7 +189,7 @@ namespace renrovia
                                     {
                                         // Each entity reads its own layer, so one selection can
                                         // produce parts with different profiles.
-                                        Entity e = myt.GetObject(so.ObjectId, OpenMode.ForWrite) as Entity;
+                                        Entity e = myt.GetObject(so.ObjectId, OpenMode.ForRead) as Entity;
                                         if (e != null)
                                         {
 
@@ -453,7 +453,7 @@ namespace renrovia
                             {
                                 if (so != null)
                                 {
-                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForWrite) as Entity;
+                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForRead) as Entity;
                                     if (e != null)
                                     {
 
@@ -554,11 +554,11 @@ namespace renrovia
 
                                                 myBeam1.Material.MaterialString = myMat;
                                                 myBeam1.Class = myCla;
+                                                myBeam1.AssemblyNumber.Prefix = myPX;
+                                                myBeam1.Name = myName;
+                                                myBeam1.Finish = myFin;
                                                 bool inserted = false;
 
-                                                // The inserted plate gets profile, material and
-                                                // class only. Prefix, name and finish are not set
-                                                // here.
                                                 inserted = myBeam1.Insert();
 
                                                 myBeam2.Profile.ProfileString = mystr.Replace("x", "*").Replace("X", "*");
@@ -662,14 +662,14 @@ namespace renrovia
                         int2.AllowNegative = false;
                         PromptIntegerResult pdouble2 = doc.Editor.GetInteger(int2);
 
-                        if (pdouble != null)
+                        if (pdouble.Status == PromptStatus.OK && pdouble2.Status == PromptStatus.OK)
                         {
 
                             foreach (SelectedObject so in ss)
                             {
                                 if (so != null)
                                 {
-                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForWrite) as Entity;
+                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForRead) as Entity;
                                     if (e != null)
                                     {
                                         if (e.GetType().Name == "Line")
@@ -747,14 +747,14 @@ namespace renrovia
                         int2.AllowNegative = false;
                         PromptIntegerResult pdouble2 = doc.Editor.GetInteger(int2);
 
-                        if (pdouble2 != null)
+                        if (pdouble2.Status == PromptStatus.OK)
                         {
 
                             foreach (SelectedObject so in ss)
                             {
                                 if (so != null)
                                 {
-                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForWrite) as Entity;
+                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForRead) as Entity;
                                     if (e != null)
                                     {
                                         if (e.GetType().Name == "Polyline")
@@ -833,7 +833,7 @@ namespace renrovia
                             {
                                 if (so != null)
                                 {
-                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForWrite) as Entity;
+                                    Entity e = myt.GetObject(so.ObjectId, OpenMode.ForRead) as Entity;
                                     if (e != null)
                                     {
 

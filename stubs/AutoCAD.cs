@@ -424,6 +424,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly BlockTable blockTable;
         internal readonly BlockTableRecord ModelSpace = new BlockTableRecord();
         internal Matrix3d Ucs = Matrix3d.Identity;
+        internal readonly HashSet<string> LockedLayers = new HashSet<string>();
 
         /// <summary>
         /// Makes an empty drawing.
@@ -443,8 +444,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>
         /// Reads an ASCII DXF file into this drawing: the LINE, LWPOLYLINE and ARC entities of its
-        /// ENTITIES section with their layers, and the UCS of its header ($UCSORG, $UCSXDIR and
-        /// $UCSYDIR). Other entities are left out, and no log is written.
+        /// ENTITIES section with their layers, the UCS of its header ($UCSORG, $UCSXDIR and
+        /// $UCSYDIR) and the locked layers of its LAYER table. Other entities are left out, and no
+        /// log is written.
         /// </summary>
         public void DxfIn(string fileName, string logFilename)
         {
@@ -472,7 +474,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     section = value;
                 }
-                else if (code == 8)
+                else if (code == 8 || (code == 2 && type == "LAYER"))
                 {
                     layer = value;
                 }
@@ -480,7 +482,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     variable = value;
                 }
-                else if (code >= 10 && code < 60)
+                else if ((code >= 10 && code < 60) || code == 70)
                 {
                     double number = double.Parse(value, CultureInfo.InvariantCulture);
                     if (type == "LWPOLYLINE" && (code == 10 || code == 20))
@@ -504,6 +506,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Point3d x = DxfPoint(numbers, "$UCSXDIR", 0, new Point3d(1, 0, 0));
                 Point3d y = DxfPoint(numbers, "$UCSYDIR", 0, new Point3d(0, 1, 0));
                 Ucs = Matrix3d.PlaneToWorld(new Plane(DxfPoint(numbers, "$UCSORG", 0, origin), new Vector3d(x.X, x.Y, x.Z), new Vector3d(y.X, y.Y, y.Z)));
+            }
+            else if (type == "LAYER" && ((int)numbers.GetValueOrDefault("70") & 4) != 0)
+            {
+                LockedLayers.Add(layer);
             }
             else if (section != "ENTITIES")
             {
@@ -569,17 +575,27 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Transaction : IDisposable
     {
         private readonly List<Entity> entities;
+        private readonly HashSet<string> lockedLayers;
         private readonly int countAtStart;
         private bool committed;
 
         internal Transaction(Database database)
         {
             entities = database.ModelSpace.Entities;
+            lockedLayers = database.LockedLayers;
             countAtStart = entities.Count;
         }
 
+        /// <summary>
+        /// Opens an object; an entity on a locked layer can't be opened for write.
+        /// </summary>
         public DBObject GetObject(ObjectId id, OpenMode mode)
         {
+            Entity entity = id.Target as Entity;
+            if (mode == OpenMode.ForWrite && entity != null && lockedLayers.Contains(entity.Layer))
+            {
+                throw new InvalidOperationException("eOnLockedLayer");
+            }
             return id.Target;
         }
 

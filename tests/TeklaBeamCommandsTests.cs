@@ -86,7 +86,7 @@ namespace renrovia.Tests
             Assert.Equal(new[]
             {
                 "Beam\tH400*200*8*13\tQ355B\t3\tB\tGL\t\t(1000,500,0)\t(1000,6500,0)",
-                "ContourPlate\tPL20*300\tQ235B\t2\t\t\t\t(1000,500,100)\t(1000,3500,100)\t(0,3500,100)\t(0,500,100)",
+                "ContourPlate\tPL20*300\tQ235B\t2\tP\tPLATE\t\t(1000,500,100)\t(1000,3500,100)\t(0,3500,100)\t(0,500,100)",
                 "PolyBeam\tHW300*300\tQ355B\t5\t\t\t\t(2000,500,0)\tarc(1707.107,1207.107,0)\t(1000,1500,0)"
             }, Parts());
         }
@@ -136,6 +136,16 @@ namespace renrovia.Tests
             {
                 Run(command, "\n");
             }
+            Assert.Empty(Parts());
+        }
+
+        [Fact]
+        public void CancelledPromptInsertsNothing()
+        {
+            // The end of input cancels a prompt, as Escape does.
+            Run(TeklaBeamCommands.tkl1, "1\n");
+            Run(TeklaBeamCommands.tkl2, "1\n500\n");
+            Run(TeklaBeamCommands.tkl3, "2\n");
             Assert.Empty(Parts());
         }
 
