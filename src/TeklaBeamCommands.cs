@@ -202,7 +202,7 @@ namespace renrovia
                                             // layer[0] exists even for a name without spaces. Two
                                             // spaces in a row give an empty field, which is not
                                             // null and so skips its default.
-                                            string[] layer = e.Layer.ToString().Split(' ');
+                                            string[] layer = e.Layer.Split(' ');
                                             mystr = layer[0];
 
                                             string myMat = null;
@@ -457,7 +457,7 @@ namespace renrovia
                                     if (e != null)
                                     {
 
-                                        string[] layer = e.Layer.ToString().Split(' ');
+                                        string[] layer = e.Layer.Split(' ');
                                         mystr = layer[0];
 
                                         string myMat = null;
@@ -683,10 +683,9 @@ namespace renrovia
                                             // The height is subtracted from Z on both ends. For
                                             // example, a line at Z=0 with height 500 gives the
                                             // lower edge at Z=-500, while -500 puts that edge at
-                                            // Z=500. int.Parse of the value's own text gives back
-                                            // the same integer.
-                                            ContourPoint myp3 = new ContourPoint(new Point(line.EndPoint.X, line.EndPoint.Y, line.EndPoint.Z - int.Parse(pdouble.Value.ToString())), null);
-                                            ContourPoint myp4 = new ContourPoint(new Point(line.StartPoint.X, line.StartPoint.Y, line.StartPoint.Z - int.Parse(pdouble.Value.ToString())), null);
+                                            // Z=500.
+                                            ContourPoint myp3 = new ContourPoint(new Point(line.EndPoint.X, line.EndPoint.Y, line.EndPoint.Z - pdouble.Value), null);
+                                            ContourPoint myp4 = new ContourPoint(new Point(line.StartPoint.X, line.StartPoint.Y, line.StartPoint.Z - pdouble.Value), null);
 
                                             // The points go in the order start, end, end-offset,
                                             // start-offset, which walks the rectangle around its
@@ -837,7 +836,7 @@ namespace renrovia
                                     if (e != null)
                                     {
 
-                                        string[] layer = e.Layer.ToString().Split(' ');
+                                        string[] layer = e.Layer.Split(' ');
                                         mystr = layer[0];
 
                                         string myMat = null;
