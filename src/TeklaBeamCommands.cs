@@ -654,15 +654,15 @@ namespace renrovia
                         int1.Message = "\n输入板高度(默认板向下，板向上请输入负数); ";
                         int1.AllowZero = false;
                         int1.AllowNegative = true;
-                        PromptIntegerResult pdouble = doc.Editor.GetInteger(int1);
+                        PromptIntegerResult pheight = doc.Editor.GetInteger(int1);
 
                         PromptIntegerOptions int2 = new PromptIntegerOptions("");
                         int2.Message = "\n输入板厚(整数);";
                         int2.AllowZero = false;
                         int2.AllowNegative = false;
-                        PromptIntegerResult pdouble2 = doc.Editor.GetInteger(int2);
+                        PromptIntegerResult pthickness = doc.Editor.GetInteger(int2);
 
-                        if (pdouble.Status == PromptStatus.OK && pdouble2.Status == PromptStatus.OK)
+                        if (pheight.Status == PromptStatus.OK && pthickness.Status == PromptStatus.OK)
                         {
 
                             foreach (SelectedObject so in ss)
@@ -684,8 +684,8 @@ namespace renrovia
                                             // example, a line at Z=0 with height 500 gives the
                                             // lower edge at Z=-500, while -500 puts that edge at
                                             // Z=500.
-                                            ContourPoint myp3 = new ContourPoint(new Point(line.EndPoint.X, line.EndPoint.Y, line.EndPoint.Z - pdouble.Value), null);
-                                            ContourPoint myp4 = new ContourPoint(new Point(line.StartPoint.X, line.StartPoint.Y, line.StartPoint.Z - pdouble.Value), null);
+                                            ContourPoint myp3 = new ContourPoint(new Point(line.EndPoint.X, line.EndPoint.Y, line.EndPoint.Z - pheight.Value), null);
+                                            ContourPoint myp4 = new ContourPoint(new Point(line.StartPoint.X, line.StartPoint.Y, line.StartPoint.Z - pheight.Value), null);
 
                                             // The points go in the order start, end, end-offset,
                                             // start-offset, which walks the rectangle around its
@@ -697,7 +697,7 @@ namespace renrovia
 
                                             // The thickness becomes a plate profile, so 20 gives
                                             // "PL20".
-                                            myBeam1.Profile.ProfileString = "PL" + pdouble2.Value.ToString();
+                                            myBeam1.Profile.ProfileString = "PL" + pthickness.Value.ToString();
 
 
                                             myBeam1.Material.MaterialString = "Q345qD";
@@ -744,9 +744,9 @@ namespace renrovia
                         int2.Message = "\n输入板厚(整数);";
                         int2.AllowZero = false;
                         int2.AllowNegative = false;
-                        PromptIntegerResult pdouble2 = doc.Editor.GetInteger(int2);
+                        PromptIntegerResult pthickness = doc.Editor.GetInteger(int2);
 
-                        if (pdouble2.Status == PromptStatus.OK)
+                        if (pthickness.Status == PromptStatus.OK)
                         {
 
                             foreach (SelectedObject so in ss)
@@ -779,7 +779,7 @@ namespace renrovia
 
                                                 }
 
-                                                myBeam1.Profile.ProfileString = "PL" + pdouble2.Value.ToString();
+                                                myBeam1.Profile.ProfileString = "PL" + pthickness.Value.ToString();
 
 
                                                 myBeam1.Material.MaterialString = "Q345qD";
