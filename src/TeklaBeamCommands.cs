@@ -114,18 +114,12 @@ namespace renrovia
                                             myBeam1.StartPoint = new Point();
                                             myBeam1.EndPoint = new Point();
                                             myBeam1.Profile.ProfileString = mystr;
-                                            Double x1 = line.StartPoint.X;
-                                            Double y1 = line.StartPoint.Y;
-                                            Double z1 = line.StartPoint.Z;
-                                            Double x2 = line.EndPoint.X;
-                                            Double y2 = line.EndPoint.Y;
-                                            Double z2 = line.EndPoint.Z;
-                                            myBeam1.StartPoint.X = x1;
-                                            myBeam1.StartPoint.Y = y1;
-                                            myBeam1.StartPoint.Z = z1;
-                                            myBeam1.EndPoint.X = x2;
-                                            myBeam1.EndPoint.Y = y2;
-                                            myBeam1.EndPoint.Z = z2;
+                                            myBeam1.StartPoint.X = line.StartPoint.X;
+                                            myBeam1.StartPoint.Y = line.StartPoint.Y;
+                                            myBeam1.StartPoint.Z = line.StartPoint.Z;
+                                            myBeam1.EndPoint.X = line.EndPoint.X;
+                                            myBeam1.EndPoint.Y = line.EndPoint.Y;
+                                            myBeam1.EndPoint.Z = line.EndPoint.Z;
 
                                             myBeam1.Material.MaterialString = "Q345qD";
 
@@ -322,7 +316,6 @@ namespace renrovia
                                                     myBeam1.AssemblyNumber.Prefix = myPX;
                                                     myBeam1.Name = myName;
                                                     myBeam1.Finish = myFin;
-                                                    bool inserted = false;
 
                                                     myBeam2.Profile.ProfileString = mystr.Replace("x", "*").Replace("X", "*");
 
@@ -334,9 +327,8 @@ namespace renrovia
 
                                                     // Insert returns false when the model rejects the
                                                     // part, for example because of an unknown profile.
-                                                    // The result is kept but not acted on, and the loop
-                                                    // continues.
-                                                    inserted = myBeam2.Insert();
+                                                    // The result is not acted on, and the loop continues.
+                                                    myBeam2.Insert();
                                                 }
                                                 else
                                                 {
@@ -557,9 +549,7 @@ namespace renrovia
                                                 myBeam1.AssemblyNumber.Prefix = myPX;
                                                 myBeam1.Name = myName;
                                                 myBeam1.Finish = myFin;
-                                                bool inserted = false;
-
-                                                inserted = myBeam1.Insert();
+                                                myBeam1.Insert();
 
                                                 myBeam2.Profile.ProfileString = mystr.Replace("x", "*").Replace("X", "*");
 
@@ -702,9 +692,7 @@ namespace renrovia
 
                                             myBeam1.Material.MaterialString = "Q345qD";
 
-                                            bool inserted = false;
-
-                                            inserted = myBeam1.Insert();
+                                            myBeam1.Insert();
 
 
                                         }
@@ -784,9 +772,7 @@ namespace renrovia
 
                                                 myBeam1.Material.MaterialString = "Q345qD";
 
-                                                bool inserted = false;
-
-                                                inserted = myBeam1.Insert();
+                                                myBeam1.Insert();
                                             }
                                         }
                                     }
