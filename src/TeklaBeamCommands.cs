@@ -67,8 +67,7 @@ namespace renrovia
         [CommandMethod("tkl1")]
         public static void tkl1()
         {
-            Model MyModel = null;
-            MyModel = new Model();
+            Model MyModel = new Model();
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database adb = doc.Database;
@@ -144,8 +143,7 @@ namespace renrovia
         [CommandMethod("tkl")]
         public static void tkl()
         {
-            Model MyModel = null;
-            MyModel = new Model();
+            Model MyModel = new Model();
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database adb = doc.Database;
@@ -414,8 +412,7 @@ namespace renrovia
         [CommandMethod("tklWCS")]
         public static void tklWCS()
         {
-            Model MyModel = null;
-            MyModel = new Model();
+            Model MyModel = new Model();
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database adb = doc.Database;
@@ -623,8 +620,7 @@ namespace renrovia
         [CommandMethod("tkl2")]
         public static void tkl2()
         {
-            Model MyModel = null;
-            MyModel = new Model();
+            Model MyModel = new Model();
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database adb = doc.Database;
@@ -713,8 +709,7 @@ namespace renrovia
         [CommandMethod("tkl3")]
         public static void tkl3()
         {
-            Model MyModel = null;
-            MyModel = new Model();
+            Model MyModel = new Model();
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database adb = doc.Database;
@@ -794,8 +789,7 @@ namespace renrovia
         [CommandMethod("tklarc")]
         public static void tklarc()
         {
-            Model MyModel = null;
-            MyModel = new Model();
+            Model MyModel = new Model();
 
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Database adb = doc.Database;
