@@ -32,8 +32,7 @@ namespace renrovia
         {
             
 
-            Document doc = Autodesk.AutoCAD.ApplicationServices.
-                Core.Application.DocumentManager.MdiActiveDocument;
+            Document doc = Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
 
             using (Transaction tr = db.TransactionManager.StartTransaction())
